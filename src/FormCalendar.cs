@@ -810,7 +810,6 @@ namespace Library
 			MinimizeBox = false;
 			Name = "FormCalendar";
 			Opacity = 0;
-			ShowIcon = false;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.FormCalendar_Paint);

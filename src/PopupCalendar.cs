@@ -39,9 +39,11 @@ namespace Library
 			TheShadow.Start(ParentForm);
 			TheCalendar = new FormCalendar(form_info, FontPoint);
 			TheCalendar.CustomPattern = custom_pattern;
-			// MinDate is set first, then MaxDate, then Value, so Value is clamped to both bounds.
+			// MinDate is set first, then MaxDate, then MinDate again, since MinDate never passes the
+			// MaxDate in force (today at first); then Value, so Value is clamped to both bounds.
 			TheCalendar.MinDate = d_min;
 			TheCalendar.MaxDate = d_max;
+			TheCalendar.MinDate = d_min;
 			TheCalendar.Value = d_value;
 			TheCalendar.Start(ParentForm,x_pos,y_pos);
 			//[zoom in]

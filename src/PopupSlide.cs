@@ -1,0 +1,11 @@
+namespace Library
+{
+	/// <summary>
+	/// The corner a pop-up slides in from or out to, see FormShadow.SlideIn and SlideOut.
+	/// </summary>
+	public enum PopupSlide
+	{
+		SlideFromUpperRight,
+		SlideToUpperLeft
+	}
+}
