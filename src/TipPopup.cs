@@ -19,6 +19,7 @@ namespace Library
 		private int t_on;
 		private int t_off;
 		private int t_margin;
+		private string t_markup;
 		private List<string> t_texts;
 		private List<Font> t_fonts;
 		private List<Point> t_points;
@@ -40,6 +41,7 @@ namespace Library
 			t_on = 0;
 			t_off = 0;
 			t_margin = 4;
+			t_markup = null;
 			t_texts = new List<string>();
 			t_fonts = new List<Font>();
 			t_points = new List<Point>();
@@ -72,7 +74,8 @@ namespace Library
 			Owner = owner;
 			t_on = on;
 			t_off = off;
-			Compose(markup);
+			// The calendar hands the same markup on every mouse move, so it is laid out once.
+			if (markup != t_markup) Compose(markup);
 			SetBounds(x_pos,y_pos,Width,Height);
 			t_timer.Start();
 		}
@@ -150,21 +153,23 @@ namespace Library
 				}
 				else if (args[0] == "YTab")
 				{
-					y = (int.Parse(args[1]) < 0) ? bottom : t_margin + int.Parse(args[1]);
+					int y_tab = int.Parse(args[1]);
+					y = (y_tab < 0) ? bottom : t_margin + y_tab;
 				}
 			}
 			g.Dispose();
 			Size = new Size(right+t_margin,bottom+t_margin);
+			t_markup = markup;
 		}
 
 		private void TipPopup_Paint(object sender, PaintEventArgs e)
 		{
+			Brush brush = new SolidBrush(ForeColor);
 			for (int i=0;i<t_texts.Count;i++)
 			{
-				Brush brush = new SolidBrush(ForeColor);
 				e.Graphics.DrawString(t_texts[i],t_fonts[i],brush,t_points[i]);
-				brush.Dispose();
 			}
+			brush.Dispose();
 			ControlPaint.DrawBorder(e.Graphics,ClientRectangle,Color.FromKnownColor(KnownColor.WindowFrame),ButtonBorderStyle.Solid);
 		}
 	}
