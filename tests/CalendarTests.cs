@@ -99,7 +99,7 @@ namespace Library.Tests
 			Send(calendar,WM_LBUTTONDOWN,1,up ? 157 : 45,y);
 		}
 
-		//[job 1]
+		//[pick]
 		[Fact]
 		public void DoubleClickOnADayPicksIt()
 		{
@@ -122,7 +122,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 2]
+		//[browse]
 		[Fact]
 		public void ArrowsAndKeysBrowseWithWrapAndDayCap()
 		{
@@ -166,7 +166,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 3]
+		//[cancel]
 		[Fact]
 		public void EscapeAndAClickOutsideCancel()
 		{
@@ -193,7 +193,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 4]
+		//[today]
 		[Fact]
 		public void TodayLineFollowsThePatternAndSelectsToday()
 		{
@@ -224,7 +224,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 5]
+		//[range]
 		[Fact]
 		public void RangeAfterTodayBoundsEveryMove()
 		{
@@ -254,7 +254,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 6]
+		//[look]
 		[Fact]
 		public void NamesComeFromTheCultureAndTheFontScales()
 		{
@@ -290,7 +290,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 7]
+		//[shadow and slide]
 		[Fact]
 		public void ShadowLiesUnderTheCalendarAndSlides()
 		{
@@ -326,7 +326,7 @@ namespace Library.Tests
 			owner.Dispose();
 		}
 
-		//[job 8]
+		//[tip]
 		[Fact]
 		public void HintTipShowsTwoLinesAndHandMarksTheHotAreas()
 		{
