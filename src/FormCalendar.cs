@@ -24,8 +24,8 @@ namespace Library
 		private const int SW_SHOWNOACTIVATE = 4;
 
 		//[vars]
-		private int wx;
-		private int wy;
+		private int win_width;
+		private int win_height;
 		private TipPopup t_popup;
 		private int t_offset;
 		private int t_on;
@@ -58,10 +58,10 @@ namespace Library
 
 			// Scales the 204x160 base size, which is laid out for 8.25pt, by the font size. At
 			// 11pt: 204*11/8.25 = 272 and 160*11/8.25 = 213.3, truncated to 213. Paint lays out
-			// from wx and wy.
-			wx = (int)(Size.Width * FontPoint / 8.25f);
-			wy = (int)(Size.Height * FontPoint / 8.25f);
-			Size = new Size(wx,wy);
+			// from win_width and win_height.
+			win_width = (int)(Size.Width * FontPoint / 8.25f);
+			win_height = (int)(Size.Height * FontPoint / 8.25f);
+			Size = new Size(win_width,win_height);
 
 			t_popup = new TipPopup();
 			t_offset = 24;
@@ -329,24 +329,22 @@ namespace Library
 		{
 			//[vars]
 			int a,b,c;
-			int WinWid = wx;
-			int WinHit = wy;
 			int border = 4;
-			int scroller = 2;
+			int padding = 2;
 			// At a height of 160 the year band is 35 px (35.2) and the month band 17 px (17.6).
 			// The body starts at 52 and is 108 px high.
-			Rectangle RectYear = new Rectangle(0,0,WinWid,(WinHit*22)/100);
-			Rectangle RectMonth = new Rectangle(0,RectYear.Bottom,WinWid,(WinHit*11)/100);
-			Rectangle RectBody = new Rectangle(0,RectMonth.Bottom,WinWid,WinHit-RectMonth.Bottom);
+			Rectangle RectYear = new Rectangle(0,0,win_width,(win_height*22)/100);
+			Rectangle RectMonth = new Rectangle(0,RectYear.Bottom,win_width,(win_height*11)/100);
+			Rectangle RectBody = new Rectangle(0,RectMonth.Bottom,win_width,win_height-RectMonth.Bottom);
 			// At a width of 204 each of the 7 columns is (204-8)/7 = 28 px, and an arrow button is
 			// 28/3 = 9 px.
-			int _cx = (WinWid - border*2)/7;
-			int _cy = (Font.Height*120)/100;
-			int btn = _cx/3;
-			int tool = Font.Height;
-			Rectangle RectGrid = new Rectangle(RectBody.X+border,RectBody.Y+scroller,_cx*7,_cy*6);
+			int cell_width = (win_width - border*2)/7;
+			int cell_height = (Font.Height*120)/100;
+			int btn_width = cell_width/3;
+			int btn_height = Font.Height;
+			Rectangle RectGrid = new Rectangle(RectBody.X+border,RectBody.Y+padding,cell_width*7,cell_height*6);
 			//[draw]
-			Bitmap b1 = new Bitmap(WinWid,WinHit);
+			Bitmap b1 = new Bitmap(win_width,win_height);
 			Graphics g1 = Graphics.FromImage(b1);
 			//[vars]
 			int x;
@@ -355,7 +353,7 @@ namespace Library
 			Pen p_dark = new Pen(Color.FromArgb(128,0,0,0),2);
 			Pen p_low = new Pen(Color.FromArgb(64,0,0,0),2);
 			//[prepare scratch]
-			Bitmap b0 = new Bitmap(WinWid,WinHit);
+			Bitmap b0 = new Bitmap(win_width,win_height);
 			Graphics g = Graphics.FromImage(b0);
 			Brush u;
 			u = new SolidBrush(Color.FromKnownColor(KnownColor.ActiveCaption));
@@ -386,13 +384,13 @@ namespace Library
 					{
 						//[year]
 						x = RectYear.X + (RectYear.Width-size.Width)/2;
-						y = RectYear.Y + scroller;
+						y = RectYear.Y + padding;
 						g.DrawString(s,Font,brush,x,y);
 						// The arrows sit centred in columns 1 and 5.
-						h_y_down = new Rectangle(RectYear.X+border+_cx+(_cx-btn)/2,y,btn,tool);
-						h_y_up = new Rectangle(RectYear.X+border+_cx*5+(_cx-btn)/2,y,btn,tool);
+						h_y_down = new Rectangle(RectYear.X+border+cell_width+(cell_width-btn_width)/2,y,btn_width,btn_height);
+						h_y_up = new Rectangle(RectYear.X+border+cell_width*5+(cell_width-btn_width)/2,y,btn_width,btn_height);
 						//[month]
-						y = y + _cy;
+						y = y + cell_height;
 						int month = my_value.Month;
 						// MonthNames is zero-based, so month 1 is at index 0.
 						s = form_info.MonthNames[month-1];
@@ -401,10 +399,10 @@ namespace Library
 							{
 								x = RectYear.X + (RectYear.Width-size2.Width)/2;
 								g.DrawString(s,Font,brush,x,y);
-								h_m_down = new Rectangle(RectYear.X+border+_cx+(_cx-btn)/2,y,btn,tool);
-								h_m_up = new Rectangle(RectYear.X+border+_cx*5+(_cx-btn)/2,y,btn,tool);
+								h_m_down = new Rectangle(RectYear.X+border+cell_width+(cell_width-btn_width)/2,y,btn_width,btn_height);
+								h_m_up = new Rectangle(RectYear.X+border+cell_width*5+(cell_width-btn_width)/2,y,btn_width,btn_height);
 								h_month = new Rectangle(x,y,size2.Width,size2.Height);
-								y = y + _cy;
+								y = y + cell_height;
 							}
 						}
 					}
@@ -436,9 +434,9 @@ namespace Library
 					{
 						Size size = g.MeasureString(s,Font).ToSize();
 						{
-							x = RectMonth.X + border + c*_cx;
-							y = RectMonth.Y + scroller;
-							g.DrawString(s,Font,brush,x+(_cx-size.Width)/2,y);
+							x = RectMonth.X + border + c*cell_width;
+							y = RectMonth.Y + padding;
+							g.DrawString(s,Font,brush,x+(cell_width-size.Width)/2,y);
 						}
 					}
 				}
@@ -470,7 +468,7 @@ namespace Library
 							Size size = g.MeasureString(s,Font).ToSize();
 							{
 								//[now]
-								x = RectGrid.X + c*_cx;
+								x = RectGrid.X + c*cell_width;
 								// Each cell is cleared first. Only in-month days inside the range
 								// get their number, and a non-zero entry is what makes a cell
 								// clickable.
@@ -487,7 +485,7 @@ namespace Library
 									// unclickable.
 									if (this_day < my_min || this_day > my_max)
 									{
-										g.FillRectangle(brush,x,y,_cx,_cy);
+										g.FillRectangle(brush,x,y,cell_width,cell_height);
 									}
 									else
 									{
@@ -503,26 +501,26 @@ namespace Library
 								if (this_day == my_value)
 								{
 									Brush brush2 = new SolidBrush(Color.FromKnownColor(KnownColor.Highlight));
-									g.FillRectangle(brush2,x,y,_cx,_cy);
+									g.FillRectangle(brush2,x,y,cell_width,cell_height);
 									brush2.Dispose();
 									D_CLR = Color.FromKnownColor(KnownColor.HighlightText);
 								}
 								//[text]
 								Brush brush3 = new SolidBrush(D_CLR);
 								// Right-aligns the number in its cell.
-								g.DrawString(s,Font,brush3,x+(_cx-size.Width),y);
+								g.DrawString(s,Font,brush3,x+(cell_width-size.Width),y);
 								brush3.Dispose();
 								//[3d]
 								if (this_day == my_value)
 								{
-									Effects.Make3dEdge(g,new Rectangle(x,y,_cx,_cy));
+									Effects.Make3dEdge(g,new Rectangle(x,y,cell_width,cell_height));
 								}
 								//[next]
 								this_day = this_day.AddDays(1.0);
 							}
 						}
 					}
-					y = y + _cy;
+					y = y + cell_height;
 				}
 				brush.Dispose();
 			}
@@ -534,7 +532,7 @@ namespace Library
 				Size size = g.MeasureString(s,Font).ToSize();
 				{
 					x = RectBody.X + (RectBody.Width-size.Width)/2;
-					y = RectBody.Bottom - scroller - size.Height;
+					y = RectBody.Bottom - padding - size.Height;
 					Brush brush = new SolidBrush(Color.FromKnownColor(KnownColor.WindowText));
 					g.DrawString(s,Font,brush,x,y);
 					h_today = new Rectangle(x,y,size.Width,size.Height);
@@ -546,7 +544,7 @@ namespace Library
 			p_dark.Dispose();
 			p_low.Dispose();
 			//[3d]
-			Effects.Make3dFace(g,new Rectangle(0,0,WinWid,WinHit));
+			Effects.Make3dFace(g,new Rectangle(0,0,win_width,win_height));
 			g.Dispose();
 			//[dump]
 			int off_x = 0;
@@ -555,7 +553,7 @@ namespace Library
 			b0.Dispose();
 			g1.Dispose();
 			// Anchors the bitmap to the bottom-right corner of the client area.
-			e.Graphics.DrawImage(b1,ClientSize.Width-WinWid,ClientSize.Height-WinHit);
+			e.Graphics.DrawImage(b1,ClientSize.Width-win_width,ClientSize.Height-win_height);
 			b1.Dispose();
 		}
 
@@ -773,13 +771,13 @@ namespace Library
 		private int GridHit(Rectangle r, int x, int y)
 		{
 			//[vars]
-			int cell_wid = r.Width/7;
-			// h_grid is exactly 7 cells by 6 rows, so these divisions give _cx and _cy. A click
-			// inside h_grid therefore yields indices 0..6 and 0..5.
-			int cell_hit = r.Height/6;
+			int cell_width = r.Width/7;
+			// h_grid is exactly 7 cells by 6 rows, so these divisions give the cell size of the last
+			// paint. A click inside h_grid therefore yields indices 0..6 and 0..5.
+			int cell_height = r.Height/6;
 			//[paren]
-			int day_x = (x - r.X)/cell_wid;
-			int day_y = (y - r.Y)/cell_hit;
+			int day_x = (x - r.X)/cell_width;
+			int day_y = (y - r.Y)/cell_height;
 			//[return]
 			return h_days[day_x,day_y];
 		}
