@@ -328,7 +328,7 @@ namespace Library
 		private void FormCalendar_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			//[vars]
-			int a,b,c;
+			int a,c;
 			int border = 4;
 			int padding = 2;
 			// At a height of 160 the year band is 35 px (35.2) and the month band 17 px (17.6).
@@ -424,10 +424,9 @@ namespace Library
 				//[vars]
 				x = 0;
 				y = 0;
-				b = 7;
 				// AbbreviatedDayNames starts at index 0, as DayOfWeek does, which matches the grid
 				// starting on that day.
-				for (c=0;c<b;c++)
+				for (c=0;c<7;c++)
 				{
 					//[day name]
 					string s = form_info.AbbreviatedDayNames[c];
@@ -455,13 +454,11 @@ namespace Library
 				DateTime this_day = new DateTime(year,month,1);
 				// Steps back to the grid's first weekday on or before the 1st. At most 6 leading
 				// days plus 31 gives 37 cells, so 6 rows of 7 (42 cells) always fit the month.
-				this_day = this_day.AddDays((double)(-(int)this_day.DayOfWeek));
+				this_day = this_day.AddDays(-(int)this_day.DayOfWeek);
 				y = RectGrid.Y;
 				for (a=0;a<6;a++)
 				{
-					b = 7;
-					c = 0;
-					for (;c<b;c++)
+					for (c=0;c<7;c++)
 					{
 						string s = this_day.Day.ToString();
 						{
@@ -547,9 +544,7 @@ namespace Library
 			Effects.Make3dFace(g,new Rectangle(0,0,win_width,win_height));
 			g.Dispose();
 			//[dump]
-			int off_x = 0;
-			int off_y = 0;
-			g1.DrawImage(b0,off_x,off_y);
+			g1.DrawImage(b0,0,0);
 			b0.Dispose();
 			g1.Dispose();
 			// Anchors the bitmap to the bottom-right corner of the client area.
@@ -760,12 +755,7 @@ namespace Library
 		/// </summary>
 		private bool IsValid()
 		{
-			//[vars]
-			bool go = false;
-			//[logic]
-			if (this.Capture) go = true;
-			//[return]
-			return go;
+			return this.Capture;
 		}
 
 		private int GridHit(Rectangle r, int x, int y)
